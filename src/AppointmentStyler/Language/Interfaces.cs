@@ -34,7 +34,7 @@ namespace Melridor
             return CurrentProvider.GetLanguageCode();
         }
 
-        public static string GetString(string Id)
+        public static string GetResourceString(string Id)
         {
             return CurrentProvider.GetString(Id);
         }
