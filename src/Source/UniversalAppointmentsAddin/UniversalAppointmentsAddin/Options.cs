@@ -40,7 +40,7 @@ namespace UniversalAppointmentsAddin
             AddLabel("Own address:", 143);
             _TextOwnAddress.SetBounds(120, 140, 328, 22);
             AddLabel("Templates:", 176);
-            _ListTemplates.SetBounds(12, 200, 304, 130);
+            _ListTemplates.SetBounds(12, 200, 276, 130);
             _ListTemplates.SelectedIndexChanged += ListTemplates_SelectedIndexChanged;
             AddButton("Add...", 200, ButtonAdd_Click);
             AddButton("Remove", 230, ButtonRemove_Click);
@@ -112,7 +112,7 @@ namespace UniversalAppointmentsAddin
         {
             Button button = new Button();
             button.Text = text;
-            button.SetBounds(328, top, 120, 24);
+            button.SetBounds(300, top, 148, 24);
             button.Click += click;
             Controls.Add(button);
         }
