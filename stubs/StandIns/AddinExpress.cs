@@ -65,6 +65,7 @@ namespace AddinExpress.MSO
 
         public virtual void UninstallControls()
         {
+            // the stand-in puts no controls into a host's UI, so there is nothing to remove
         }
 
         /// <summary>

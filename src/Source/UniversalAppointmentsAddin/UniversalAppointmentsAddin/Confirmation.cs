@@ -14,12 +14,7 @@ namespace UniversalAppointmentsAddin
 
         public Confirmation(bool appointment)
         {
-            Text = "AppointmentStyler";
-            ClientSize = new Size(320, 250);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            StartPosition = FormStartPosition.CenterScreen;
+            InitDialog(this, "AppointmentStyler", 320, 250);
 
             Label labelSelect = new Label();
             labelSelect.Text = "Template for this " + (appointment ? "meeting" : "task") + " request:";
@@ -37,7 +32,6 @@ namespace UniversalAppointmentsAddin
             _CheckAskAgain.SetBounds(12, 184, 296, 24);
 
             Controls.AddRange(new Control[] { labelSelect, _ListTemplates, _CheckAskAgain });
-            AddDialogButtons(this, 216);
         }
 
         public TemplateItem SelectedTemplate
@@ -57,19 +51,26 @@ namespace UniversalAppointmentsAddin
         }
 
         /// <summary>
-        /// Adds OK and Cancel at the right edge of the form.
+        /// Makes the form a fixed dialog with OK and Cancel at its bottom right.
         /// </summary>
-        internal static void AddDialogButtons(Form form, int top)
+        internal static void InitDialog(Form form, string text, int width, int height)
         {
+            form.Text = text;
+            form.ClientSize = new Size(width, height);
+            form.FormBorderStyle = FormBorderStyle.FixedDialog;
+            form.MaximizeBox = false;
+            form.MinimizeBox = false;
+            form.StartPosition = FormStartPosition.CenterScreen;
+
             Button buttonOK = new Button();
             buttonOK.Text = "OK";
             buttonOK.DialogResult = DialogResult.OK;
-            buttonOK.SetBounds(form.ClientSize.Width - 168, top, 75, 24);
+            buttonOK.SetBounds(width - 168, height - 36, 75, 24);
 
             Button buttonCancel = new Button();
             buttonCancel.Text = "Cancel";
             buttonCancel.DialogResult = DialogResult.Cancel;
-            buttonCancel.SetBounds(form.ClientSize.Width - 87, top, 75, 24);
+            buttonCancel.SetBounds(width - 87, height - 36, 75, 24);
 
             form.Controls.Add(buttonOK);
             form.Controls.Add(buttonCancel);

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 using Melridor;
 
@@ -24,12 +23,7 @@ namespace UniversalAppointmentsAddin
 
         public Options(MajorSettings settings)
         {
-            Text = "AppointmentStyler Options";
-            ClientSize = new Size(460, 466);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            StartPosition = FormStartPosition.CenterScreen;
+            Confirmation.InitDialog(this, "AppointmentStyler Options", 460, 466);
 
             AddCheckBox(_CheckOnAppointment, "Send a styled mail with each meeting request", 12);
             AddCheckBox(_CheckConfirmAppointment, "Ask for the template of each meeting request", 36);
@@ -52,7 +46,6 @@ namespace UniversalAppointmentsAddin
             _LabelStandard.SetBounds(12, 376, 436, 44);
 
             Controls.AddRange(new Control[] { _TextOwnAddress, _ListTemplates, _TextSubject, _LabelStandard });
-            Confirmation.AddDialogButtons(this, 430);
 
             Settings = settings;
         }
