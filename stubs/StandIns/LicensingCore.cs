@@ -102,8 +102,9 @@ namespace LicensingCore.Tools
             string name = new AssemblyName(assemblyName).Name;
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                if (assembly.GetName().Name == name && assembly.GetType(typeName) != null)
-                    return assembly.GetType(typeName);
+                Type type = assembly.GetName().Name == name ? assembly.GetType(typeName) : null;
+                if (type != null)
+                    return type;
             }
             return Type.GetType(typeName + ", " + name);
         }
