@@ -30,6 +30,7 @@ namespace OutlookHost
             AddinModule module = new AddinModule();
             module.OnConnection(outlook);
             Console.WriteLine("Outlook stand-in running for " + args[0] + "; add-in " + module.AddinName + " loaded.");
+            System.Windows.Forms.Application.DoEvents();
 
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -49,6 +50,7 @@ namespace OutlookHost
                     Print("sent", item);
                 foreach (Outlook._MailItem mail in outlook.Displayed.Skip(displayed))
                     Print("displayed", mail);
+                System.Windows.Forms.Application.DoEvents();
             }
             return 0;
         }
