@@ -208,7 +208,7 @@ namespace Microsoft.Office.Interop.Outlook
         public _MeetingItem(_Application application, AppointmentItem appointment) : base(application)
         {
             _Appointment = appointment;
-            Subject = appointment.Subject;
+            Subject = appointment?.Subject ?? "";
         }
 
         public string Companies { get; set; } = "";

@@ -141,6 +141,13 @@ namespace UniversalAppointmentsAddin.Tests
                 Assert.Contains(filled, mail.HTMLBody);
             Assert.DoesNotContain("%", mail.HTMLBody);
             Assert.EndsWith(MajorSettings.Const_Footer, mail.HTMLBody);
+
+            Outlook._MeetingItem withoutAppointment = new Outlook._MeetingItem(_Outlook, null);
+            withoutAppointment.Recipients.Add("Anna Berg <anna@example.com>");
+            withoutAppointment.Send();
+
+            Assert.Same(withoutAppointment, _Outlook.Sent.Last());
+            Assert.Same(mail, SentMail());
         }
 
         [Fact]

@@ -488,6 +488,7 @@ namespace UniversalAppointmentsAddin
 
                 System.DateTime now = System.DateTime.MinValue;
                 if (ai != null) now = ((Outlook._AppointmentItem)ai).Start;
+                else return ""; // no appointment to fill the template from: no mail
 
                 s = s.Replace("%subject%", m.Subject);
                 s = s.Replace("%companies%", m.Companies);
