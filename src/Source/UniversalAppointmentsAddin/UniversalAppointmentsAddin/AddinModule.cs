@@ -238,9 +238,7 @@ namespace UniversalAppointmentsAddin
                 {
                     if (e.Item is Outlook._MeetingItem)
                     {
-                        Outlook._MeetingItem m;
-                        m = e.Item as Outlook._MeetingItem;
-                        SendUniversalMeeting(m);
+                        SendUniversalMeeting(e.Item as Outlook._MeetingItem);
                     }
                 }
 
@@ -248,9 +246,7 @@ namespace UniversalAppointmentsAddin
                 {
                     if (e.Item is Outlook._TaskRequestItem)
                     {
-                        Outlook._TaskRequestItem m;
-                        m = e.Item as Outlook._TaskRequestItem;
-                        SendUniversalTasks(m);
+                        SendUniversalTasks(e.Item as Outlook._TaskRequestItem);
                     }
                 }
             }
@@ -296,7 +292,6 @@ namespace UniversalAppointmentsAddin
                 repsCOM = ti.Recipients;
                 Melridor.COMSupport.AddCOMObjectToRelease(repsCOM);
 
-                string bodytemplate = "";
                 string fulladdr = "";
                 string html;
                 string persons = "";
@@ -391,7 +386,6 @@ namespace UniversalAppointmentsAddin
                 {
                     repsCOM = m.Recipients;
                     Melridor.COMSupport.AddCOMObjectToRelease(repsCOM);
-                    string bodytemplate = "";
                     string html = ReadHtml(t.Filename);
                     string fulladdr = "";
                     string persons = "";
@@ -486,24 +480,22 @@ namespace UniversalAppointmentsAddin
                 ai = m.GetAssociatedAppointment(false);
                 Melridor.COMSupport.AddCOMObjectToRelease(ai);
 
-                System.DateTime now = System.DateTime.MinValue;
-                if (ai != null) now = ((Outlook._AppointmentItem)ai).Start;
-                else return ""; // no appointment to fill the template from: no mail
+                if (ai == null) return ""; // no appointment to fill the template from: no mail
 
                 s = s.Replace("%subject%", m.Subject);
                 s = s.Replace("%companies%", m.Companies);
-                s = s.Replace("%starttime%", ((Outlook._AppointmentItem)ai).Start.ToShortTimeString());
-                s = s.Replace("%startdate%", ((Outlook._AppointmentItem)ai).Start.ToLongDateString());
+                s = s.Replace("%starttime%", ai.Start.ToShortTimeString());
+                s = s.Replace("%startdate%", ai.Start.ToLongDateString());
                 string duration;
-                duration = GetTime(((Outlook._AppointmentItem)ai).Duration);
-                if (((Outlook._AppointmentItem)ai).AllDayEvent) duration = "24h";
+                duration = GetTime(ai.Duration);
+                if (ai.AllDayEvent) duration = "24h";
                 s = s.Replace("%duration%", duration);
-                s = s.Replace("%location%", ((Outlook._AppointmentItem)ai).Location);
-                s = s.Replace("%body%", ((Outlook._AppointmentItem)ai).Body);
+                s = s.Replace("%location%", ai.Location);
+                s = s.Replace("%body%", ai.Body);
                 s = s.Replace("%persons%", persons);
-                s = s.Replace("%endtime%", ((Outlook._AppointmentItem)ai).End.ToShortTimeString());
-                s = s.Replace("%enddate%", ((Outlook._AppointmentItem)ai).End.ToLongDateString());
-                s = s.Replace("%responserequested%", ((Outlook._AppointmentItem)ai).ResponseRequested.ToString());
+                s = s.Replace("%endtime%", ai.End.ToShortTimeString());
+                s = s.Replace("%enddate%", ai.End.ToLongDateString());
+                s = s.Replace("%responserequested%", ai.ResponseRequested.ToString());
 
                 // clean up
                 s = s.Replace("%subject%", "");
@@ -540,25 +532,23 @@ namespace UniversalAppointmentsAddin
         internal string ParseTextTask(string p, Outlook._TaskRequestItem m, string persons)
         {
             string s = p;
-            Outlook.TaskItem ai = null;
+            Outlook.TaskItem ti = null;
             try
             {
-                ai = m.GetAssociatedTask(false);
-                Melridor.COMSupport.AddCOMObjectToRelease(ai);
-
-                System.DateTime now = System.DateTime.MinValue;
+                ti = m.GetAssociatedTask(false);
+                Melridor.COMSupport.AddCOMObjectToRelease(ti);
 
                 s = s.Replace("%persons%", persons);
 
                 s = s.Replace("%companies%", m.Companies);
-                s = s.Replace("%role%", GetContent(((Outlook._TaskItem)ai).Role));
-                s = s.Replace("%subject%", GetContent(((Outlook._TaskItem)ai).Subject));
-                s = s.Replace("%body%", GetContent(((Outlook._TaskItem)ai).Body));
-                s = s.Replace("%starttime%", GetContentDate(((Outlook._TaskItem)ai).StartDate).ToShortTimeString());
-                s = s.Replace("%startdate%", GetContentDate(((Outlook._TaskItem)ai).StartDate).ToLongDateString());
-                s = s.Replace("%duetime%", GetContentDate(((Outlook._TaskItem)ai).DueDate).ToShortTimeString());
-                s = s.Replace("%duedate%", GetContentDate(((Outlook._TaskItem)ai).DueDate).ToLongDateString());              
-                s = s.Replace("%importance%", GetContent(((Outlook._TaskItem)ai).Importance));
+                s = s.Replace("%role%", GetContent(ti.Role));
+                s = s.Replace("%subject%", GetContent(ti.Subject));
+                s = s.Replace("%body%", GetContent(ti.Body));
+                s = s.Replace("%starttime%", GetContentDate(ti.StartDate).ToShortTimeString());
+                s = s.Replace("%startdate%", GetContentDate(ti.StartDate).ToLongDateString());
+                s = s.Replace("%duetime%", GetContentDate(ti.DueDate).ToShortTimeString());
+                s = s.Replace("%duedate%", GetContentDate(ti.DueDate).ToLongDateString());              
+                s = s.Replace("%importance%", GetContent(ti.Importance));
 
                 s = s.Replace("%persons%", "");
                 s = s.Replace("%companies%", "");
@@ -576,8 +566,8 @@ namespace UniversalAppointmentsAddin
             }
             finally
             {
-                Melridor.COMSupport.ReleaseCOM(ai);
-                ai = null;
+                Melridor.COMSupport.ReleaseCOM(ti);
+                ti = null;
             }
             return s;
         }
