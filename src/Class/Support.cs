@@ -293,7 +293,7 @@ namespace Melridor {
             try {
                 string lic = "No";
                 retlink = link;
-                retlink = retlink + "?ver=1.2.1.206";
+                retlink = retlink + "?ver=" + ApplicationBase.VERSION;
                 retlink = retlink + "&usr=";
                 retlink = retlink + TrimURL(lic);
             }

@@ -96,7 +96,7 @@ namespace Melridor
             LicensePublicService.Init(new LSPROF());
 
             // Load Settings
-            Settings = MajorSettings.LoadFromFile(GetApplicationDataPath() + "\\settings.bin");
+            Settings = MajorSettings.LoadFromFile(GetApplicationDataPath() + "\\" + SettingsFileName);
 
             // Activate after Setttings!
             if (Settings != null)

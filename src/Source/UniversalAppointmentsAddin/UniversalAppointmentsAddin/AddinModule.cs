@@ -664,7 +664,7 @@ namespace UniversalAppointmentsAddin
         /// <param name="sender">The source of the event.</param>
         private void adxCommandBarButtonAbout_Click(object sender)
         {
-            System.Windows.Forms.MessageBox.Show(string.Format(Melridor.LanguageService.GetResourceString("Abouttext"), "AppointmentStyler", "1.2.1.206", Melridor.LicensePublicService.GetLicenseOverview()), Melridor.LicensePublicService.ApplicationName);
+            System.Windows.Forms.MessageBox.Show(string.Format(Melridor.LanguageService.GetResourceString("Abouttext"), Melridor.ApplicationBase.Const_ApplicationName, Melridor.ApplicationBase.VERSION, Melridor.LicensePublicService.GetLicenseOverview()), Melridor.LicensePublicService.ApplicationName);
         }
 
         /// <summary>
