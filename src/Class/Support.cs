@@ -164,8 +164,7 @@ namespace Melridor {
                 f = File.CreateText(filename);
                 f.Write(content);
                 f.Close();
-            } catch (Exception e) {
-                String s = e.Message;
+            } catch (Exception) {
             }
         }
 
@@ -500,11 +499,10 @@ namespace Melridor {
         }
 
         public static string GetDateString(DateTime dt) {
-            DateTime d = dt;
-            System.TimeSpan ts = System.DateTime.Now - d;
-            string r = d.ToShortDateString() + " " + d.ToShortTimeString();
-            if (Math.Abs(ts.TotalHours) < 23.0 && d.DayOfYear == System.DateTime.Now.DayOfYear) r = d.ToShortTimeString();
-            if (d.Year < 1900 || d.Year > 2500) r = "";
+            System.TimeSpan ts = System.DateTime.Now - dt;
+            string r = dt.ToShortDateString() + " " + dt.ToShortTimeString();
+            if (Math.Abs(ts.TotalHours) < 23.0 && dt.DayOfYear == System.DateTime.Now.DayOfYear) r = dt.ToShortTimeString();
+            if (dt.Year < 1900 || dt.Year > 2500) r = "";
             return r;
         }
 

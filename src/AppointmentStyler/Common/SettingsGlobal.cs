@@ -29,8 +29,7 @@ namespace Melridor
 
                 using (Stream stream = new FileStream(path, FileMode.Open))
                 {
-                    object m = fmt.Deserialize(stream);
-                    MajorSettings ms = (MajorSettings)m;
+                    MajorSettings ms = (MajorSettings)fmt.Deserialize(stream);
                     stream.Close();
 
                     return ms;

@@ -104,9 +104,8 @@ namespace Melridor
 							 " " + text.Replace("\r\n"," "));
 				sw.Close();
 			}
-			catch (Exception ee)
+			catch (Exception)
 			{
-				string s = ee.Message;
 			}
 		}
 

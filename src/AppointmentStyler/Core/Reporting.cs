@@ -69,13 +69,9 @@ namespace Melridor
                     attachments = null;
                 }
 
-                string appinfo = "";
+                string appinfo = GetReportString(application);
 
-                appinfo = GetReportString(application);
-
-                string reportnumber = "";
-
-                reportnumber = "AppointmentStyler User Report " + DateTime.Now.Year.ToString()
+                string reportnumber = "AppointmentStyler User Report " + DateTime.Now.Year.ToString()
                     + "-" + DateTime.Now.DayOfYear.ToString() + "-"
                         + rnd.Next(99).ToString("00");
 
