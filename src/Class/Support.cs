@@ -224,11 +224,11 @@ namespace Melridor {
                 return size.ToString() + " Byte";
             }
             else if (size < 1024000) {
-                double d = ((double)size) * 1.0 / 1024.0;
+                double d = size / 1024.0;
                 return d.ToString("0") + " KB";
             }
             else {
-                double d = ((double)size) * 1.0 / 1024000.0;
+                double d = size / 1024000.0;
                 return d.ToString("0.0") + " MB";
             }
         }
